@@ -1,0 +1,22 @@
+namespace FjordInfo;
+
+/// <summary>
+/// Normalizes one pond-data row. Native min/max fields are independent, so a
+/// missing maximum cannot inherit a configured minimum.
+/// </summary>
+internal static class FishAlmanacPondStack
+{
+    internal static (int minimum, int maximum) Normalize(
+        int configuredMinimum,
+        int configuredMaximum,
+        int resolvedStack)
+    {
+        // A missing minimum falls back to the resolved stack, and a missing maximum to the
+        // minimum, never to the resolved stack directly.
+        int resolved = System.Math.Max(1, resolvedStack);
+        int minimum = configuredMinimum > 0 ? configuredMinimum : resolved;
+        int maximum = configuredMaximum > 0 ? configuredMaximum : minimum;
+
+        return (minimum, System.Math.Max(minimum, maximum));
+    }
+}
