@@ -11,5 +11,5 @@ internal sealed record FishAlmanacPondOutcome(
     int MinStack,
     int MaxStack,
     float Chance,
-    bool IsNothing
+    bool IsNothing = false
 );

@@ -6,7 +6,7 @@ namespace FjordInfo;
 /// </summary>
 internal static class FishAlmanacPondStack
 {
-    internal static (int minimum, int maximum) Normalize(
+    internal static (int MinStack, int MaxStack) Normalize(
         int configuredMinimum,
         int configuredMaximum,
         int resolvedStack)

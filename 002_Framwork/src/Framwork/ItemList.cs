@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using StardewValley;
 using Framwork.Expansion;
 using StardewModdingAPI;
+using Object = StardewValley.Object;
 
 namespace Framwork
 {
