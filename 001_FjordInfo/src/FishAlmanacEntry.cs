@@ -71,8 +71,8 @@ internal sealed record FishAlmanacEntry(
     }
 
     /// <summary>
-    /// Null availability keeps the fish data seasons, "Unknown" locations and not unique. When
-    /// some spawn defers to the fish data, its seasons are added to the spawns' own seasons.
+    /// Null availability keeps the fish data seasons, "Unknown" locations and not unique; so do the
+    /// seasons when some spawn defers to the fish data.
     /// </summary>
     internal FishAlmanacEntry WithAvailability(FishAlmanacAvailability? availability)
     {
@@ -84,9 +84,7 @@ internal sealed record FishAlmanacEntry(
             availability.Locations.Where(name => !string.IsNullOrWhiteSpace(name)));
         return this with
         {
-            SeasonKeys = availability.UsesFishDataSeasons
-                ? OrderSeasons(availability.Seasons.Concat(DataSeasons))
-                : OrderSeasons(availability.Seasons),
+            SeasonKeys = availability.UsesFishDataSeasons ? DataSeasons : OrderSeasons(availability.Seasons),
             Locations = locations.Length > 0 ? locations : UnknownLocations,
             IsUnique = availability.IsUnique,
         };

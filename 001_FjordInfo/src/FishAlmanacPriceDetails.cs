@@ -50,7 +50,7 @@ internal sealed record FishAlmanacPriceDetails(
         var roe = objects.CreateFlavoredRoe(ingredient);
         var preserved = ingredient.QualifiedItemId == "(O)698"
             ? ItemRegistry.Create<StardewValley.Object>("(O)445")
-            : objects.CreateFlavoredAgedRoe(ingredient);
+            : objects.CreateFlavoredAgedRoe(roe);
         return new FishAlmanacPriceDetails(
             prices,
             new FishAlmanacProduct(roe, roe.sellToStorePrice(catcherId), "Fish pond"),

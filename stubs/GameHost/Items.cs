@@ -85,7 +85,9 @@ namespace StardewValley
         public static T Create<T>(string itemId, int amount = 1, int quality = 0, bool allowNull = false) where T : Item
         {
             string? qualified = QualifyItemId(itemId);
-            Item item = qualified?[..3] == "(F)" ? new Furniture(qualified[3..], Vector2.Zero) : new Object(qualified ?? itemId, amount, quality: quality);
+            if (GetDataOrErrorItem(itemId).IsErrorItem)
+                return allowNull ? null! : (T)(Item)new Object { ItemId = itemId.StartsWith("(O)") ? itemId[3..] : itemId, Name = "Error Item", DisplayName = "Error Item" };
+            Item item = qualified![..3] == "(F)" ? new Furniture(qualified[3..], Vector2.Zero) : new Object(qualified, amount, quality: quality);
             item.Stack = amount;
             return (T)item;
         }

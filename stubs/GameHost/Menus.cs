@@ -91,7 +91,7 @@ namespace StardewValley
     internal static class FontBaker
     {
         private const string FontFile = "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf";
-        private const int First = 32, Count = 95 + 96, AtlasSize = 512;
+        private const int First = 32, Count = 95 + 96, ExtraFirst = 0x2010, ExtraCount = 24, AtlasSize = 512;
         private const float PixelHeight = 22f;
         private static byte[]? atlas;
         private static StbTrueType.stbtt_bakedchar[]? glyphs;
@@ -105,6 +105,12 @@ namespace StardewValley
                 atlas = new byte[AtlasSize * AtlasSize];
                 glyphs = new StbTrueType.stbtt_bakedchar[Count];
                 StbTrueType.stbtt_BakeFontBitmap(ttf, 0, PixelHeight, atlas, AtlasSize, AtlasSize, First, Count, glyphs);
+                // Punctuation from U+2010 (dashes, quotes, ellipsis) goes in the atlas's last rows.
+                byte[] extra = new byte[AtlasSize * 64];
+                var extraGlyphs = new StbTrueType.stbtt_bakedchar[ExtraCount];
+                StbTrueType.stbtt_BakeFontBitmap(ttf, 0, PixelHeight, extra, AtlasSize, 64, ExtraFirst, ExtraCount, extraGlyphs);
+                Array.Copy(extra, 0, atlas, AtlasSize * (AtlasSize - 64), extra.Length);
+                glyphs = glyphs.Concat(extraGlyphs.Select(g => { g.y0 += AtlasSize - 64; g.y1 += AtlasSize - 64; return g; })).ToArray();
             }
             Texture2D? texture = null;
             if (device is not null)
@@ -117,10 +123,10 @@ namespace StardewValley
             var characters = new List<char>();
             var kerning = new List<Vector3>();
             int ascent = (int)Math.Round(PixelHeight * 0.8f);
-            for (int i = 0; i < Count; i++)
+            for (int i = 0; i < glyphs!.Length; i++)
             {
-                var g = glyphs![i];
-                characters.Add((char)(First + i));
+                var g = glyphs[i];
+                characters.Add((char)(i < Count ? First + i : ExtraFirst + i - Count));
                 bounds.Add(new Rectangle(g.x0, g.y0, g.x1 - g.x0, g.y1 - g.y0));
                 cropping.Add(new Rectangle((int)Math.Round(g.xoff), ascent + (int)Math.Round(g.yoff), g.x1 - g.x0, g.y1 - g.y0));
                 kerning.Add(new Vector3(0, g.xadvance, 0));

@@ -196,6 +196,11 @@ namespace StardewModdingAPI.Framework
                     location.Map = new xTile.Map(w, h);
                 foreach (var item in data.Furniture)
                 {
+                    if (!Furniture.Data.ContainsKey(item.Id.Replace("(F)", "")))
+                    {
+                        HostConsole.Print($"[game] skipped furniture {item.Id}: no Data/Furniture entry");
+                        continue;
+                    }
                     var furniture = new Furniture(item.Id.Replace("(F)", ""), new Vector2(item.Tile[0], item.Tile[1]));
                     if (item.Type is { } type)
                         furniture.furniture_type.Value = type;
