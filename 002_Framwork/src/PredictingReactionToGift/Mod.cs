@@ -34,9 +34,9 @@ namespace PredictingReactionToGift
             helper.Events.GameLoop.Saved += OnSaved;
             helper.Events.GameLoop.SaveLoaded += OnSaveLoaded;
             helper.Events.Content.LocaleChanged += (Framwork.Trs.OnLocalChange);
-            // The save getter is passed rather than the object because saveData is replaced on
-            // each save load.
-            processing = new Processing(() => GetSave(), config);
+            // Getters are passed rather than the objects because saveData is replaced on each save
+            // load and config by the config menu's reset.
+            processing = new Processing(() => GetSave(), () => config);
             processing.SetupEvent(helper.Events);
             //Gmcm
             helper.Events.GameLoop.GameLaunched += (a, b) =>

@@ -13,11 +13,13 @@ namespace PredictingReactionToGift
     public sealed class Processing
     {
         Func<ModSave> saveData;
-        ModConfig config;
-        public Processing(Func<ModSave> getData, ModConfig config)
+        Func<ModConfig> getConfig;
+        // Read through the getter because the config menu's reset replaces the config object.
+        ModConfig config => getConfig();
+        public Processing(Func<ModSave> getData, Func<ModConfig> getConfig)
         {
             saveData = getData;
-            this.config = config;
+            this.getConfig = getConfig;
         }
         /// <summary>
         /// 设置事件
