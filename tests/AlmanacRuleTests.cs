@@ -142,8 +142,7 @@ public class AlmanacRuleTests
     [InlineData(1, 0.15f, 0.95f, 0, "Full pond 1")]
     [InlineData(10, 0.5f, 0.5f, 0, "Full pond 10")] // every size reads the same
     [InlineData(10, 0.5f, 0.5f, 6, "Full pond 10, Small pond 1")] // the mid size reads as the small one
-    [InlineData(2, 0.15f, 0.95f, 0, "Full pond 2, Small pond 1",
-        Skip = "Fault: DisplaySnapshots calls Math.Clamp(1, 2, 1) for MaxPopulation 2 and throws (see report)")]
+    [InlineData(2, 0.15f, 0.95f, 0, "Full pond 2, Small pond 1")]
     public void Pond_snapshots_leave_out_sizes_that_read_like_another(int maxPopulation, float minimum, float maximum, int secondRulePopulation, string expected)
     {
         using var test = new TestHost();
@@ -263,8 +262,7 @@ public class AlmanacRuleTests
     [InlineData("aaa bbbb ccc", 7, "aaa|bbbb|ccc")]
     [InlineData("abcdefghij", 4, "abcd|efgh|ij")] // a word wider than the line
     [InlineData(" a\r\n\r\nb ", 4, "a||b")] // hard breaks and blank paragraphs kept
-    [InlineData("aaa bbb ccc", 7, "aaa bbb|ccc",
-        Skip = "Fault: Wrap looks for a space only inside the fitting prefix, so a word ending exactly at the width goes to the next line (see report)")]
+    [InlineData("aaa bbb ccc", 7, "aaa bbb|ccc")]
     public void Wrap_breaks_greedily_at_spaces(string text, int width, string expected)
     {
         Assert.Equal(expected, string.Join("|", FishAlmanacText.Wrap(text, width, value => value.Length)));

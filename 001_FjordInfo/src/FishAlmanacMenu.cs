@@ -552,7 +552,7 @@ internal sealed class FishAlmanacMenu : IClickableMenu
             height += LineAdvance(font);
             height += BlockHeight($"Price: {product.Price:N0}g", font, textWidth, 4);
         }
-        return height;
+        return height + 4;
     }
 
     private static FishAlmanacPriceColumns GetPriceColumns(

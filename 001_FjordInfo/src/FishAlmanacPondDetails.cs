@@ -85,7 +85,7 @@ internal sealed record FishAlmanacPondDetails(
 
         // Middle of the range, rounded up, kept strictly between 1 and the maximum; a maximum of
         // 10 gives 5, a maximum of 2 clamps to 2 and is then dropped as equal to the full pond.
-        var midPopulation = Math.Clamp((this.MaxPopulation + 1) / 2, 2, this.MaxPopulation - 1);
+        var midPopulation = Math.Clamp((this.MaxPopulation + 1) / 2, 2, Math.Max(2, this.MaxPopulation - 1));
         var midSignature = SnapshotSignature(midPopulation);
         // The mid size must also differ from the small one, but only when the small one is itself
         // being shown.

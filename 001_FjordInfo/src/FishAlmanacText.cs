@@ -202,12 +202,13 @@ internal static class FishAlmanacText
                 }
 
                 int breakAt = low;
-                // Only whitespace at the very end of the fitting prefix is looked at, so a break
-                // falls at a space found just there and not earlier.
+                // The last whitespace in the fitting prefix or just after it is the break, so a
+                // word that ends exactly at the width stays on the line.
+                int searchFrom = System.Math.Min(breakAt, remaining.Length - 1);
                 int preferredSpace = remaining.LastIndexOfAny(
                     new char[] { ' ', '\t' },
-                    System.Math.Max(0, breakAt - 1),
-                    breakAt);
+                    searchFrom,
+                    searchFrom + 1);
 
                 if (preferredSpace > 0)
                 {
