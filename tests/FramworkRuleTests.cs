@@ -21,6 +21,8 @@ public class FramworkRuleTests
     [InlineData("[he/she] waved", Gender.Male, "he waved")]
     [InlineData("[he/she] lost [his/her] hat", Gender.Female, "she lost her hat")] // scanning resumes after the inserted text
     [InlineData("a [b/c", Gender.Female, "a [b/c")]                                 // no closing bracket: left as is
+    [InlineData("[128] and [he/she]", Gender.Female, "[128] and she")]              // no slash: left as is
+    [InlineData("[/Ms. ]Smith", Gender.Male, "Smith")]                              // an empty form at the start
     public void TextGenderHandle_picks_the_form_for_the_villager_gender(string text, Gender gender, string expected)
     {
         Assert.Equal(expected, StardewUtility.TextGenderHandle(text, new NPC { Gender = gender }));
@@ -55,6 +57,8 @@ public class FramworkRuleTests
             dice.Add("a", 1);
             dice.Add("b", 3);
             dice.Remove("b");
+            Assert.Equal("a", dice.Cast());
+            dice.Add("a", 1); // added again: its weight counts once
             Assert.Equal("a", dice.Cast());
         }
     }

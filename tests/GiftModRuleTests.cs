@@ -23,6 +23,22 @@ public class GiftModRuleTests
 
     private static string[] Emotes(TestHost test) => test.Output.Where(line => line.StartsWith("[emote]")).ToArray();
 
+    [Fact]
+    public void Options_set_after_a_config_menu_reset_reach_the_reaction()
+    {
+        using var test = new TestHost();
+        Start(test);
+        test.Host.Launch();
+        test.Host.ConfigMenu!.Set(Id, "Enable", "false");
+        test.Host.ConfigMenu.Reset(Id);
+        test.Host.ConfigMenu.Set(Id, "Waiting time", "0");
+
+        Meet(test, "Abigail");
+
+        Assert.Equal(["[emote] Abigail shows emote 20 (heart)"], Emotes(test));
+        Assert.DoesNotContain(test.Output, line => line.StartsWith("[npc]"));
+    }
+
     [Theory]
     [InlineData("{\"distance\": 200}", 200f, false)] // a later run reads the file
     [InlineData("{\"distance\": ", 150f, true)]       // broken JSON

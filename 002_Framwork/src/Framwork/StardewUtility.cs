@@ -74,8 +74,12 @@ namespace Framwork
             int end = -1;
             for (int i = 0; i < data.Length;)
             {
-                if (data[i] == '[' && start == -1)
+                // Each '[' starts the span again, so a bracket without a slash is left behind.
+                if (data[i] == '[')
+                {
                     start = i;
+                    mid = -1;
+                }
                 if (data[i] == '/' && mid == -1 && start != -1)
                     mid = i;
                 if (data[i] == ']' && end == -1 && mid != -1)
@@ -88,7 +92,7 @@ namespace Framwork
                     data = data.Substring(0, start) + replaceStr + data.Substring(end + 1);
                     // Resumes at the end of the inserted text, since all indexes now refer to the
                     // rewritten string.
-                    i = start + replaceStr.Length - 1;
+                    i = start + replaceStr.Length;
 
                     end = start = mid = -1;
                 }

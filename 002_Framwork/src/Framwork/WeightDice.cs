@@ -31,6 +31,9 @@ namespace Framwork
             if (obj == null || weight <= 0)
                 return;
 
+            // Adding an object again replaces its weight in the total too.
+            if (m_objects.TryGetValue(obj, out float old))
+                m_max -= old;
             m_objects[obj] = weight;
             m_max += weight;
         }
