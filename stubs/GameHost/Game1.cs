@@ -56,7 +56,7 @@ namespace StardewValley
 
     public class Response
     {
-        public Response(string responseKey, string responseText) { responseKey = responseKey; this.responseKey = responseKey; this.responseText = responseText; }
+        public Response(string responseKey, string responseText) { this.responseKey = responseKey; this.responseText = responseText; }
         public string responseKey;
         public string responseText;
     }

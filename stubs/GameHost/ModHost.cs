@@ -260,7 +260,7 @@ namespace StardewModdingAPI.Framework
         public IContentPack CreateFake(string directoryPath) => new ContentPack(Path.GetFullPath(directoryPath));
 
         // Translations: i18n/<locale>.json with default.json behind it.
-        public string Locale => LocalizedContentManager.CurrentLanguageCode == LocalizedContentManager.LanguageCode.en ? "" : LocalizedContentManager.CurrentLanguageCode.ToString();
+        private static string Locale => LocalizedContentManager.CurrentLanguageCode == LocalizedContentManager.LanguageCode.en ? "" : LocalizedContentManager.CurrentLanguageCode.ToString();
         public LocalizedContentManager.LanguageCode LocaleEnum => LocalizedContentManager.CurrentLanguageCode;
         public Translation Get(string key) => new(key, ReadTranslations().GetValueOrDefault(key));
         public IEnumerable<Translation> GetTranslations() => ReadTranslations().Select(pair => new Translation(pair.Key, pair.Value)).ToArray();
@@ -319,7 +319,7 @@ namespace StardewModdingAPI.Framework
     internal sealed class ContentPack : IContentPack
     {
         public ContentPack(string directoryPath) { DirectoryPath = directoryPath; }
-        public string DirectoryPath { get; }
+        private string DirectoryPath { get; }
         public bool HasFile(string path) => File.Exists(Path.Combine(DirectoryPath, path));
         public TModel? ReadJsonFile<TModel>(string path) where TModel : class => JsonFiles.Read<TModel>(Path.Combine(DirectoryPath, path));
         public void WriteJsonFile<TModel>(string path, TModel data) where TModel : class => JsonFiles.Write(Path.Combine(DirectoryPath, path), data);

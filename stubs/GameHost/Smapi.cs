@@ -50,7 +50,6 @@ namespace StardewModdingAPI
 
     public interface IContentPack
     {
-        string DirectoryPath { get; }
         bool HasFile(string path);
         TModel? ReadJsonFile<TModel>(string path) where TModel : class;
         void WriteJsonFile<TModel>(string path, TModel data) where TModel : class;
@@ -63,7 +62,6 @@ namespace StardewModdingAPI
 
     public interface ITranslationHelper
     {
-        string Locale { get; }
         LocalizedContentManager.LanguageCode LocaleEnum { get; }
         Translation Get(string key);
         IEnumerable<Translation> GetTranslations();
@@ -75,7 +73,6 @@ namespace StardewModdingAPI
         public Translation(string key, string? text) { Key = key; Text = text ?? ""; }
         public string Key { get; }
         private string Text { get; }
-        public bool HasValue() => Text.Length > 0;
         public override string ToString() => Text;
         public static implicit operator string(Translation translation) => translation.ToString();
     }
