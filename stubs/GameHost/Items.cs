@@ -84,10 +84,11 @@ namespace StardewValley
 
         public static T Create<T>(string itemId, int amount = 1, int quality = 0, bool allowNull = false) where T : Item
         {
-            string? qualified = QualifyItemId(itemId);
-            if (GetDataOrErrorItem(itemId).IsErrorItem)
+            ParsedItemData data = GetDataOrErrorItem(itemId);
+            if (data.IsErrorItem)
                 return allowNull ? null! : (T)(Item)new Object { ItemId = itemId.StartsWith("(O)") ? itemId[3..] : itemId, Name = "Error Item", DisplayName = "Error Item" };
-            Item item = qualified![..3] == "(F)" ? new Furniture(qualified[3..], Vector2.Zero) : new Object(qualified, amount, quality: quality);
+            string qualified = data.QualifiedItemId;
+            Item item = qualified[..3] == "(F)" ? new Furniture(qualified[3..], Vector2.Zero) : new Object(qualified, amount, quality: quality);
             item.Stack = amount;
             return (T)item;
         }

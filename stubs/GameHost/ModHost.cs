@@ -265,8 +265,13 @@ namespace StardewModdingAPI.Framework
         public Translation Get(string key) => new(key, ReadTranslations().GetValueOrDefault(key));
         public IEnumerable<Translation> GetTranslations() => ReadTranslations().Select(pair => new Translation(pair.Key, pair.Value)).ToArray();
 
+        private (LocalizedContentManager.LanguageCode Locale, Dictionary<string, string> Values)? translations;
+
+        /// <summary>Read once per locale, like the loader does at start and on a locale change.</summary>
         private Dictionary<string, string> ReadTranslations()
         {
+            if (translations is { } cached && cached.Locale == LocaleEnum)
+                return cached.Values;
             var result = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             foreach (string file in new[] { "default", Locale }.Where(name => name.Length > 0))
             {
@@ -274,6 +279,7 @@ namespace StardewModdingAPI.Framework
                 foreach (var pair in values ?? new())
                     result[pair.Key] = pair.Value;
             }
+            translations = (LocaleEnum, result);
             return result;
         }
 
