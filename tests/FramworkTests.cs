@@ -145,11 +145,13 @@ public class FramworkTests
         Game1.currentSeason = "winter";
         Assert.Subset(ItemList.easyItems.ToHashSet(), new HashSet<string> { "309", "412", "414", "416", "418", "283" });
         Assert.DoesNotContain("16", ItemList.easyItems);
-        for (int i = 0; i < 10; i++)
+        for (int i = 0; i < 50; i++)
         {
             Assert.Contains(ItemList.GetJunk(), new[] { "Soggy Newspaper", "Broken CD", "Bug Steak", "Bug Meat", "Basic Fertilizer" });
             Assert.Contains(ItemList.GetSmashable(), new[] { "Geode", "Frozen Geode", "Magma Geode", "Omni Geode", "Artifact Trove", "Golden Coconut" });
-            Assert.NotEmpty(ItemList.GetDirtyWord());
+            var dirtyWord = ItemList.GetDirtyWord();
+            Assert.NotEmpty(dirtyWord);
+            Assert.DoesNotContain("err:", dirtyWord);
         }
     }
 

@@ -163,6 +163,19 @@ public class GiftModRuleTests
         Assert.Empty(test.Output);
     }
 
+    [Fact]
+    public void Stardrop_tea_shows_the_love_emote_though_the_tastes_do_not_list_it()
+    {
+        using var test = new TestHost();
+        Start(test);
+        Game1.player.Items.Add(ItemRegistry.Create("(O)StardropTea"));
+        Game1.player.CurrentToolIndex = Game1.player.Items.Count - 1;
+
+        Meet(test, "Willy");
+
+        Assert.Equal(["[emote] Willy shows emote 20 (heart)"], Emotes(test));
+    }
+
     [Theory]
     [InlineData(12, 11, true, 150, "Willy")]     // the nearer one
     [InlineData(12, 11, false, 150, "Abigail")]  // the nearer one can't take gifts
