@@ -138,6 +138,12 @@ public class AlmanacRuleTests
         Assert.False(FishAlmanacPondDetails.Create("163").IsCompatible);
     }
 
+    [Fact]
+    public void Pond_stack_without_a_maximum_reaches_the_resolved_stack_not_the_minimum()
+    {
+        Assert.Equal((1, 3), FishAlmanacPondStack.Normalize(1, 0, 3));
+    }
+
     [Theory]
     [InlineData(1, 0.15f, 0.95f, 0, "Full pond 1")]
     [InlineData(10, 0.5f, 0.5f, 0, "Full pond 10")] // every size reads the same

@@ -11,11 +11,10 @@ internal static class FishAlmanacPondStack
         int configuredMaximum,
         int resolvedStack)
     {
-        // A missing minimum falls back to the resolved stack, and a missing maximum to the
-        // minimum, never to the resolved stack directly.
+        // A missing minimum or maximum each falls back to the resolved stack on its own.
         int resolved = System.Math.Max(1, resolvedStack);
         int minimum = configuredMinimum > 0 ? configuredMinimum : resolved;
-        int maximum = configuredMaximum > 0 ? configuredMaximum : minimum;
+        int maximum = configuredMaximum > 0 ? configuredMaximum : resolved;
 
         return (minimum, System.Math.Max(minimum, maximum));
     }
