@@ -79,6 +79,11 @@ public class GiftModJobTests
         test.Host.Save();
 
         Assert.Equal(5, (int)JObject.Parse(File.ReadAllText(file))["dataList"]!.Single()["point"]!);
+        string other = Path.Combine(test.GamePath, "other.json"); // another save with no data file yet starts empty
+        File.WriteAllText(other, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "save.json")).Replace("Fjord_418233", "Other_1"));
+        test.Host.LoadSave(other);
+        test.Host.Save();
+        Assert.Empty(JObject.Parse(File.ReadAllText(file.Replace("Fjord_418233", "Other_1")))["dataList"]!);
     }
 
     [Fact]

@@ -63,8 +63,8 @@ namespace Framwork
         public static void SaveToJson<T>(T obj, string folder, string fileName, bool _override = false) where T : class
         {
             string path = Path.Combine(folder, fileName); //relative to mod directory
-            if (!Directory.Exists(folder))
-                Directory.CreateDirectory(folder);
+            if (!Directory.Exists(Path.Combine(_helper.DirectoryPath, folder)))
+                Directory.CreateDirectory(Path.Combine(_helper.DirectoryPath, folder));
             // For example, "gifts" or "gifts.txt" becomes "gifts.json".
             if (Path.GetExtension(path) != ".json")
                 path = Path.ChangeExtension(path, ".json");
@@ -95,10 +95,9 @@ namespace Framwork
         {
             // The folder name, not the manifest ID, is the subfolder name other mods must use.
             string currentModName = Path.GetFileName(_helper.DirectoryPath);
-            // "Mods/..." resolves against the process working directory. That must land on this
-            // mod's folder, or the copies below won't be found by ReadJsonFile.
-            if (!Directory.Exists("Mods/" + currentModName + "/External"))
-                Directory.CreateDirectory("Mods/" + currentModName + "/External");
+            // The copies go into this mod's folder, where ReadJsonFile looks for them.
+            if (!Directory.Exists(Path.Combine(_helper.DirectoryPath, "External")))
+                Directory.CreateDirectory(Path.Combine(_helper.DirectoryPath, "External"));
 
             List<T> objs = new List<T>();
             foreach (var otherMod in Directory.GetDirectories(Path.GetFullPath(Path.Combine(_helper.DirectoryPath, ".."))))
@@ -126,7 +125,7 @@ namespace Framwork
                         // The other mod's name and the folder prefix keep copies from different
                         // mods apart, e.g. "ModA.Gifts.data.json".
                         string exterName = $"{otherModName}.{folder}.{fileName}";
-                        string exterPath = Path.Combine("Mods/" + currentModName + "/External", exterName);
+                        string exterPath = Path.Combine(_helper.DirectoryPath, "External", exterName);
                         // The old copy is replaced so that edits to the source file are picked up
                         // on every load.
                         if (File.Exists(exterPath))
@@ -162,8 +161,8 @@ namespace Framwork
         {
             if (language == "en") language = "default";
             string currentModName = Path.GetFileName(_helper.DirectoryPath);
-            if (!Directory.Exists("Mods/" + currentModName + "/External_i18n"))
-                Directory.CreateDirectory("Mods/" + currentModName + "/External_i18n");
+            if (!Directory.Exists(Path.Combine(_helper.DirectoryPath, "External_i18n")))
+                Directory.CreateDirectory(Path.Combine(_helper.DirectoryPath, "External_i18n"));
 
             Dictionary<string, string> result = new Dictionary<string, string>();
             foreach (var otherMod in Directory.GetDirectories(Path.GetFullPath(Path.Combine(_helper.DirectoryPath, ".."))))
@@ -191,7 +190,7 @@ namespace Framwork
                         string jsonName = Path.ChangeExtension(language, ".json");
                         string path = Path.Combine(folderPath, "i18n", jsonName);
                         string exterName = $"{otherModName}.{currentModName}.{jsonName}";
-                        string exterPath = Path.Combine("Mods/" + currentModName + "/External_i18n", exterName);
+                        string exterPath = Path.Combine(_helper.DirectoryPath, "External_i18n", exterName);
                         // A mod without this language's file is skipped; there is no fallback to
                         // default.json.
                         if (!File.Exists(path))

@@ -67,9 +67,8 @@ namespace PredictingReactionToGift
 
         private void OnSaveLoaded(object? sender, SaveLoadedEventArgs e)
         {
-            // Missing file falls back to GetSave, which reuses any existing object or creates an
-            // empty one.
-            saveData = PlayerDataStore.ReadJsonFile<ModSave>(Helper, Monitor, "PredictReactionToGift", SaveFileName()) ?? GetSave();
+            // A missing file starts this save empty, so an earlier save's data is not carried over.
+            saveData = PlayerDataStore.ReadJsonFile<ModSave>(Helper, Monitor, "PredictReactionToGift", SaveFileName()) ?? new();
         }
 
         ModSave GetSave()
