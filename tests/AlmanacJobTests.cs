@@ -32,7 +32,7 @@ public class AlmanacJobTests
             Assert.Equal(level >= 10, Event.CheckPreconditions(Game1.currentLocation, visit));
         }
 
-        File.Delete(Path.Combine(test.ModFolder("001_FjordInfo"), "assets", "fishers-almanac.png"));
+        File.Delete(Path.Combine(test.ModFolder("FjordInfo"), "assets", "fishers-almanac.png"));
         var missing = Assert.Throws<FileNotFoundException>(() => Game1.content.Load<Texture2D>("Mods/garnovex.FjordInfo/FishersAlmanac"));
         Assert.Contains("assets/fishers-almanac.png", missing.Message);
     }

@@ -71,7 +71,7 @@ public class FramworkRuleTests
         using var test = new TestHost();
         test.LoadGiftMod();
         Directory.SetCurrentDirectory(test.GamePath);
-        string file = Path.Combine(test.ModFolder("002_Framwork"), "gifts", "x.json");
+        string file = Path.Combine(test.ModFolder("PredictingReactionToGift"), "gifts", "x.json");
         Directory.CreateDirectory(Path.GetDirectoryName(file)!);
         File.WriteAllText(file, """{"v":"old"}""");
 

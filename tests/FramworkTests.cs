@@ -74,7 +74,7 @@ public class FramworkTests
         using var test = new TestHost();
         test.LoadGiftMod();
         Directory.SetCurrentDirectory(Directory.CreateDirectory(Path.Combine(test.GamePath, "elsewhere")).FullName); // started from another folder
-        string own = test.ModFolder("002_Framwork"), other = Path.Combine(test.GamePath, "Mods", "OtherMod", "002_Framwork");
+        string own = test.ModFolder("PredictingReactionToGift"), other = Path.Combine(test.GamePath, "Mods", "OtherMod", "PredictingReactionToGift");
         foreach (var (path, text) in new[] { (Path.Combine(own, "gifts", "a.json"), """{"key":"a"}"""), (Path.Combine(own, "gifts", "b.txt"), "x"),
             (Path.Combine(other, "gifts", "c.json"), """{"key":"c"}"""), (Path.Combine(other, "i18n", "fr.json"), """{"greet:0":"Salut"}""") })
         {

@@ -45,9 +45,9 @@ internal sealed class TestHost : IDisposable
 
     /// <summary>The gift-reaction mod; extra files (e.g. "i18n/fr.json") are written into its folder first.</summary>
     public PredictingReactionToGift.Mod LoadGiftMod(params (string Path, string Text)[] files)
-        => (PredictingReactionToGift.Mod)Load("002_Framwork", typeof(PredictingReactionToGift.Mod), files);
+        => (PredictingReactionToGift.Mod)Load("PredictingReactionToGift", typeof(PredictingReactionToGift.Mod), files);
 
-    public Mod LoadAlmanac() => Load("001_FjordInfo", typeof(FjordInfo.ModEntry), []);
+    public Mod LoadAlmanac() => Load("FjordInfo", typeof(FjordInfo.ModEntry), []);
 
     public string ModFolder(string source) => Path.Combine(GamePath, "Mods", source);
 
