@@ -14,7 +14,7 @@ namespace Framwork
             // ToString() on a null message throws, so callers must pass a non-null object.
             onLogInvoke?.Invoke(message.ToString()!, logLevel);
         }
-        public static void LogWarring(object message)
+        public static void LogWarning(object message)
         {
             onLogInvoke?.Invoke(message.ToString()!, LogLevel.Warn);
         }

@@ -140,7 +140,7 @@ namespace Framwork
                         }
                         else
                         {
-                            Debug.LogWarring($"{otherModName}/{currentModName}/{folder}/{fileName} format error.");
+                            Debug.LogWarning($"{otherModName}/{currentModName}/{folder}/{fileName} format error.");
                         }
                     }
                     catch (Exception ex)
@@ -209,7 +209,7 @@ namespace Framwork
                         }
                         else
                         {
-                            Debug.LogWarring($"{otherModName}/{currentModName}/i18n/{jsonName} format error.");
+                            Debug.LogWarning($"{otherModName}/{currentModName}/i18n/{jsonName} format error.");
                         }
                     }
                     catch (Exception ex)

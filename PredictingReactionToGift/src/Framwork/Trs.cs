@@ -50,7 +50,7 @@ namespace Framwork
                 }
             }
             // The key is not a group, so it falls back to a plain translation lookup.
-            Debug.LogWarring("errTrs:" + key);
+            Debug.LogWarning("errTrs:" + key);
             return HandleCommand(modTranslation().Get(key), key);
         }
 

@@ -129,7 +129,7 @@ internal static class PlayerConfigStore
     private static string ReadSignificantJson(string path)
     {
         string text = File.ReadAllText(path);
-        var signficantCharacters = new StringBuilder(text.Length);
+        var significantCharacters = new StringBuilder(text.Length);
         bool insideString = false;
         bool escaping = false;
 
@@ -137,7 +137,7 @@ internal static class PlayerConfigStore
         {
             if (insideString)
             {
-                signficantCharacters.Append(character);
+                significantCharacters.Append(character);
                 if (escaping)
                     escaping = false;
                 else if (character == '\\')
@@ -150,15 +150,15 @@ internal static class PlayerConfigStore
             if (character == '"')
             {
                 insideString = true;
-                signficantCharacters.Append(character);
+                significantCharacters.Append(character);
             }
             else if (!char.IsWhiteSpace(character))
             {
-                signficantCharacters.Append(character);
+                significantCharacters.Append(character);
             }
         }
 
-        return signficantCharacters.ToString();
+        return significantCharacters.ToString();
     }
 
     private static IContentPack OpenStore(IModHelper helper)
