@@ -349,16 +349,16 @@ internal sealed class FishAlmanacManager
             {
                 ["(O)682"] = [1, 35],
             }) == new FishAlmanacCatchStatus(true, 1);
-        bool legacyWillyVisit = events.Keys.Any(key => key.StartsWith(EventId + "/" + EventPrecondition + " 10", StringComparison.Ordinal));
-        bool legacyWillyOffer = events.Values.Any(value => value.Contains(FormattedPrice, StringComparison.Ordinal));
+        bool willyVisit = events.Keys.Any(key => key.StartsWith(EventId + "/" + EventPrecondition + " 10", StringComparison.Ordinal));
+        bool willyOffer = events.Values.Any(value => value.Contains(FormattedPrice, StringComparison.Ordinal));
         // Any one failing check marks the whole run FAILED. Each one is still reported on its own
         // in the dictionary below.
         bool passed = decorativeFloorItem
             && shopItem?.ItemId == QualifiedItemId
             && shopItem.Price == Price
             && shopItem.Condition == "PLAYER_BASE_FISHING_LEVEL Current 10"
-            && legacyWillyVisit
-            && legacyWillyOffer
+            && willyVisit
+            && willyOffer
             && fish.Count > 0
             && entriesWithNames == fish.Count
             && resolvedItems == fish.Count
@@ -384,8 +384,8 @@ internal sealed class FishAlmanacManager
             ["PlaceableDecoration"] = decorativeFloorItem.ToString(),
             ["WillyPrice"] = (shopItem?.Price ?? -1).ToString(),
             ["FishingLevelCondition"] = shopItem?.Condition ?? "missing",
-            ["WillyVisit"] = legacyWillyVisit.ToString(),
-            ["WillyVisitPrice"] = legacyWillyOffer.ToString(),
+            ["WillyVisit"] = willyVisit.ToString(),
+            ["WillyVisitPrice"] = willyOffer.ToString(),
             ["FishEntries"] = fish.Count.ToString(),
             ["ParsedFishEntries"] = entriesWithNames.ToString(),
             ["ResolvedFishItems"] = resolvedItems.ToString(),

@@ -332,13 +332,13 @@ internal sealed class FishAlmanacMenu : IClickableMenu
         // Header icon is kept between 24 and 48 pixels and 3 pixels inside the header at top and
         // bottom.
         int icon = Math.Min(48, Math.Max(24, header.Height - 6));
-        Rectangle source = new Rectangle(header.X + 4, header.Y + (header.Height - icon) / 2, icon, icon);
-        batch.Draw(item.GetTexture(), source, item.GetSourceRect(), Color.White);
+        Rectangle iconBounds = new Rectangle(header.X + 4, header.Y + (header.Height - icon) / 2, icon, icon);
+        batch.Draw(item.GetTexture(), iconBounds, item.GetSourceRect(), Color.White);
         DrawBoldTextInSlot(
             batch,
             font,
             item.DisplayName,
-            new FishAlmanacRect(source.Right + 8, header.Y, Math.Max(1, header.Right - source.Right - 12), header.Height),
+            new FishAlmanacRect(iconBounds.Right + 8, header.Y, Math.Max(1, header.Right - iconBounds.Right - 12), header.Height),
             Game1.textColor);
         batch.Draw(
             Game1.staminaRect,

@@ -364,11 +364,11 @@ namespace Framwork
         /// </summary>
         public static string GetJunk()
         {
-            string junk = ListExpansion.GetRandomOne(new List<string>() { "172", "171", "874", "684", "368" });
+            string itemId = ListExpansion.GetRandomOne(new List<string>() { "172", "171", "874", "684", "368" });
             try
             {
                 // DisplayName is localized, so the inserted word follows the game language.
-                return new Object(junk, 1).DisplayName;
+                return new Object(itemId, 1).DisplayName;
             }
             catch
             {
@@ -379,10 +379,10 @@ namespace Framwork
         public static string GetSmashable()
         {
             // Same pattern as GetJunk, with a different ID set and its own marker string.
-            string junk = ListExpansion.GetRandomOne(new List<string>() { "535", "536", "537", "749", "275", "791" });
+            string itemId = ListExpansion.GetRandomOne(new List<string>() { "535", "536", "537", "749", "275", "791" });
             try
             {
-                return new Object(junk, 1).DisplayName;
+                return new Object(itemId, 1).DisplayName;
             }
             catch
             {
@@ -394,10 +394,10 @@ namespace Framwork
         {
             // Same pattern as GetJunk; the result is substituted for <DirtyWord> in translated
             // lines.
-            string junk = ListExpansion.GetRandomOne(new List<string>() { "136", "723", "766", "874", "160", "155", "170", "172", "684", "682", "789", "308", "203", "143", "113", "288", "368", "589", "800" });
+            string itemId = ListExpansion.GetRandomOne(new List<string>() { "136", "723", "766", "874", "160", "155", "170", "172", "684", "682", "789", "308", "203", "143", "113", "288", "368", "589", "800" });
             try
             {
-                return new Object(junk, 1).DisplayName;
+                return new Object(itemId, 1).DisplayName;
             }
             catch
             {

@@ -86,9 +86,9 @@ namespace Framwork
                 {
                     end = i;
 
-                    string lastStr = data.Substring(start + 1, mid - start - 1);
-                    string matStr = data.Substring(mid + 1, end - mid - 1);
-                    string replaceStr = who.Gender == Gender.Female ? matStr : lastStr;
+                    string maleStr = data.Substring(start + 1, mid - start - 1);
+                    string femaleStr = data.Substring(mid + 1, end - mid - 1);
+                    string replaceStr = who.Gender == Gender.Female ? femaleStr : maleStr;
                     data = data.Substring(0, start) + replaceStr + data.Substring(end + 1);
                     // Resumes at the end of the inserted text, since all indexes now refer to the
                     // rewritten string.

@@ -18,7 +18,7 @@ namespace Framwork
         /// Per-group pool of lines not yet drawn. Picks are made without replacement and the pool
         /// refills when empty, so in a group of 3, three calls return each line once.
         /// </summary>
-        public static Dictionary<string, List<string>> average = new Dictionary<string, List<string>>();
+        public static Dictionary<string, List<string>> remainingMembers = new Dictionary<string, List<string>>();
         private static Func<ITranslationHelper> modTranslation;
         public static void Setup(Func<ITranslationHelper> translation)
         {
@@ -42,11 +42,11 @@ namespace Framwork
                 }
                 else
                 {
-                    if (!average.ContainsKey(key))
-                        average[key] = new List<string>();
-                    if (average[key].Count == 0)
-                        average[key].AddRange(groupDic[key]);
-                    return HandleCommand(average[key].GetRandomOneAndRemove(), key);
+                    if (!remainingMembers.ContainsKey(key))
+                        remainingMembers[key] = new List<string>();
+                    if (remainingMembers[key].Count == 0)
+                        remainingMembers[key].AddRange(groupDic[key]);
+                    return HandleCommand(remainingMembers[key].GetRandomOneAndRemove(), key);
                 }
             }
             // The key is not a group, so it falls back to a plain translation lookup.
@@ -96,7 +96,7 @@ namespace Framwork
         {
             // Both tables are rebuilt so lines from the previous language don't linger.
             groupDic.Clear();
-            average.Clear();
+            remainingMembers.Clear();
             var keys = new List<string>();
             foreach (var data in modTranslation().GetTranslations())
             {

@@ -52,10 +52,10 @@ internal static class PlayerConfigStore
             string legacyPath = GetPath(fileName);
             // No file yet: defaults are written once so the player has a file to edit, then
             // returned.
-            var migratedConfig = readDefaults();
-            store.WriteJsonFile(fileName, migratedConfig);
+            var defaultConfig = readDefaults();
+            store.WriteJsonFile(fileName, defaultConfig);
             monitor.Log($"Created player-only settings at '{legacyPath}'.", LogLevel.Info);
-            return migratedConfig;
+            return defaultConfig;
         }
         catch (Exception ex)
         {
