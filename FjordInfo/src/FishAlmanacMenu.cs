@@ -1203,7 +1203,7 @@ internal sealed class FishAlmanacMenu : IClickableMenu
         }
         // The close button may be null, so nulls are filtered out before handing the list to the
         // base menu.
-        allClickableComponents = rows.Cast<ClickableComponent>()
+        allClickableComponents = rows
             .Concat(tabs)
             .Concat([upperRightCloseButton])
             .Where(component => component is not null)

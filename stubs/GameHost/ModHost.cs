@@ -285,8 +285,6 @@ namespace StardewModdingAPI.Framework
 
         // Other mods.
         public bool IsLoaded(string uniqueId) => host.Mods.Any(mod => mod.Manifest.UniqueID.Equals(uniqueId, StringComparison.OrdinalIgnoreCase));
-        IModInfo? IModRegistry.Get(string uniqueId) => host.Mods.Where(mod => mod.Manifest.UniqueID.Equals(uniqueId, StringComparison.OrdinalIgnoreCase))
-            .Select(mod => new ModInfo(mod.Manifest)).FirstOrDefault();
         public TInterface? GetApi<TInterface>(string uniqueId) where TInterface : class
         {
             object? api = host.Mods.FirstOrDefault(mod => mod.Manifest.UniqueID.Equals(uniqueId, StringComparison.OrdinalIgnoreCase)).Mod?.GetApi();
@@ -297,8 +295,6 @@ namespace StardewModdingAPI.Framework
                 _ => ApiProxy.Create<TInterface>(api),
             };
         }
-
-        private sealed record ModInfo(IManifest Manifest) : IModInfo;
 
         // Content.
         public T Load<T>(string assetName) where T : notnull => Game1.content.Load<T>(assetName);

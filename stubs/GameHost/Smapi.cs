@@ -33,12 +33,9 @@ namespace StardewModdingAPI
         IDictionary<string, object> ExtraFields { get; }
     }
 
-    public interface IModInfo { IManifest Manifest { get; } }
-
     public interface IModRegistry
     {
         bool IsLoaded(string uniqueId);
-        IModInfo? Get(string uniqueId);
         TInterface? GetApi<TInterface>(string uniqueId) where TInterface : class;
     }
 

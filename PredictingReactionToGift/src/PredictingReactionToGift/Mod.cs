@@ -45,7 +45,6 @@ namespace PredictingReactionToGift
                 // file.
                 if (Helper.ModRegistry.IsLoaded(GMCMUniqueId))
                 {
-                    var api = Helper.ModRegistry.Get(GMCMUniqueId);
                     GMCMHandle.Handle(Helper.ModRegistry.GetApi<Framwork.IGenericModConfigMenuApi>(GMCMUniqueId)!, this);
                 }
             };

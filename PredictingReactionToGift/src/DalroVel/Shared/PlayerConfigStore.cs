@@ -49,12 +49,11 @@ internal static class PlayerConfigStore
                 return loadedConfig;
             }
 
-            string legacyPath = GetPath(fileName);
             // No file yet: defaults are written once so the player has a file to edit, then
             // returned.
             var defaultConfig = readDefaults();
             store.WriteJsonFile(fileName, defaultConfig);
-            monitor.Log($"Created player-only settings at '{legacyPath}'.", LogLevel.Info);
+            monitor.Log($"Created player-only settings at '{GetPath(fileName)}'.", LogLevel.Info);
             return defaultConfig;
         }
         catch (Exception ex)
