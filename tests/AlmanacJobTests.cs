@@ -11,7 +11,7 @@ namespace Tests;
 public class AlmanacJobTests
 {
     [Fact]
-    public void A1_content_adds_the_almanac_furniture_texture_shop_row_and_willys_visit()
+    public void content_adds_the_almanac_furniture_texture_shop_row_and_willys_visit()
     {
         using var test = new TestHost();
         test.LoadAlmanac();
@@ -38,7 +38,7 @@ public class AlmanacJobTests
     }
 
     [Fact]
-    public void A2_action_button_on_the_placed_almanac_opens_the_menu_with_every_fish_and_is_suppressed()
+    public void action_button_on_the_placed_almanac_opens_the_menu_with_every_fish_and_is_suppressed()
     {
         using var test = AlmanacKit.Start();
 
@@ -51,7 +51,7 @@ public class AlmanacJobTests
     }
 
     [Fact]
-    public void A3_menu_lists_fish_by_name_with_the_players_catches_and_filters_selects_and_closes()
+    public void menu_lists_fish_by_name_with_the_players_catches_and_filters_selects_and_closes()
     {
         using var test = AlmanacKit.Start();
         var menu = AlmanacKit.Open(test);
@@ -72,7 +72,7 @@ public class AlmanacJobTests
     }
 
     [Fact]
-    public void A4_after_the_save_loads_the_wall_mounted_copy_becomes_1x1_floor_decor_and_is_logged()
+    public void after_the_save_loads_the_wall_mounted_copy_becomes_1x1_floor_decor_and_is_logged()
     {
         using var test = new TestHost();
         test.LoadAlmanac();
@@ -86,7 +86,7 @@ public class AlmanacJobTests
     }
 
     [Fact]
-    public void A5_console_commands_print_the_validation_report_and_place_a_fixture_in_an_empty_home()
+    public void console_commands_print_the_validation_report_and_place_a_fixture_in_an_empty_home()
     {
         using var test = AlmanacKit.Start();
 
@@ -107,7 +107,7 @@ public class AlmanacJobTests
     }
 
     [Fact]
-    public void A6_wrapped_config_menu_api_registers_the_module_under_its_own_manifest()
+    public void wrapped_config_menu_api_registers_the_module_under_its_own_manifest()
     {
         using var test = new TestHost();
         Mod mod = test.LoadAlmanac();

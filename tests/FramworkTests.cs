@@ -13,7 +13,7 @@ public class FramworkTests
     internal static NPC Npc(string name) => Game1.currentLocation.characters.First(npc => npc.Name == name);
 
     [Fact]
-    public void F1_dialogue_events_play_one_at_a_time_when_the_player_is_free()
+    public void dialogue_events_play_one_at_a_time_when_the_player_is_free()
     {
         using var test = new TestHost();
         test.LoadSave();
@@ -48,7 +48,7 @@ public class FramworkTests
     }
 
     [Fact]
-    public void F2_patched_game_methods_raise_the_events_but_not_for_index_minus_one()
+    public void patched_game_methods_raise_the_events_but_not_for_index_minus_one()
     {
         using var test = new TestHost();
         test.LoadSave();
@@ -69,7 +69,7 @@ public class FramworkTests
     }
 
     [Fact]
-    public void F3_file_utility_loads_mod_json_saves_one_and_reads_other_mods_files_for_this_mod()
+    public void file_utility_loads_mod_json_saves_one_and_reads_other_mods_files_for_this_mod()
     {
         using var test = new TestHost();
         test.LoadGiftMod();
@@ -90,7 +90,7 @@ public class FramworkTests
     }
 
     [Fact]
-    public void F4_trs_groups_draw_without_repeats_fill_placeholders_once_a_save_is_loaded_and_fall_back_to_err()
+    public void trs_groups_draw_without_repeats_fill_placeholders_once_a_save_is_loaded_and_fall_back_to_err()
     {
         using var test = new TestHost();
         test.LoadGiftMod(("i18n/default.json", """{"hi:0":"Hi <Abigail>","hi:1":"Yo <Abigail>","hi:2":"Hey <Abigail>","words":"<Junk>|<Smashable>|<DirtyWord>"}"""));
@@ -111,7 +111,7 @@ public class FramworkTests
     }
 
     [Fact]
-    public void F5_stardew_utility_drops_items_finds_villagers_and_reads_tastes_weather_gender_and_mail()
+    public void stardew_utility_drops_items_finds_villagers_and_reads_tastes_weather_gender_and_mail()
     {
         using var test = new TestHost();
         test.LoadSave();
@@ -132,7 +132,7 @@ public class FramworkTests
     }
 
     [Fact]
-    public void F6_item_lists_give_disjoint_tiers_seasonal_easy_items_and_random_names()
+    public void item_lists_give_disjoint_tiers_seasonal_easy_items_and_random_names()
     {
         using var test = new TestHost();
         Assert.Empty(ItemList.giftsLv1.Intersect(ItemList.giftsLv2).Concat(ItemList.giftsLv2.Intersect(ItemList.giftsLv3)).Concat(ItemList.giftsLv1.Intersect(ItemList.giftsLv3)));
@@ -156,7 +156,7 @@ public class FramworkTests
     }
 
     [Fact]
-    public void F7_weight_dice_picks_by_weight_and_removes_clamp_limits_and_game_time_follows_ticks()
+    public void weight_dice_picks_by_weight_and_removes_clamp_limits_and_game_time_follows_ticks()
     {
         var dice = new WeightDice<string>();
         dice.Add("rare", 1);
@@ -174,7 +174,7 @@ public class FramworkTests
     }
 
     [Fact]
-    public void F8_stores_create_defaults_save_atomically_and_keep_per_mod_data_files()
+    public void stores_create_defaults_save_atomically_and_keep_per_mod_data_files()
     {
         using var test = new TestHost(withConfigMenu: false);
         var mod = test.LoadGiftMod();

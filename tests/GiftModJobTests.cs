@@ -17,7 +17,7 @@ public class GiftModJobTests
     internal static string ConfigFile(TestHost test) => Path.Combine(test.GamePath, "ConfigFiles-v2", "PredictReactionToGift.json");
 
     [Fact]
-    public void P1_entry_sets_up_log_patches_translations_and_writes_the_default_config()
+    public void entry_sets_up_log_patches_translations_and_writes_the_default_config()
     {
         using var test = new TestHost();
         test.LoadGiftMod();
@@ -31,7 +31,7 @@ public class GiftModJobTests
     }
 
     [Fact]
-    public void P2_villager_in_range_shows_the_emote_for_its_taste_of_the_held_item()
+    public void villager_in_range_shows_the_emote_for_its_taste_of_the_held_item()
     {
         using var test = new TestHost();
         test.LoadGiftMod();
@@ -45,7 +45,7 @@ public class GiftModJobTests
     }
 
     [Fact]
-    public void P3_config_menu_lists_translated_options_saves_the_file_and_resets_in_memory()
+    public void config_menu_lists_translated_options_saves_the_file_and_resets_in_memory()
     {
         using var test = new TestHost();
         var mod = test.LoadGiftMod();
@@ -64,7 +64,7 @@ public class GiftModJobTests
     }
 
     [Fact]
-    public void P4_per_save_data_is_read_on_save_loaded_and_written_on_saved()
+    public void per_save_data_is_read_on_save_loaded_and_written_on_saved()
     {
         using var test = new TestHost();
         var mod = test.LoadGiftMod();
@@ -87,7 +87,7 @@ public class GiftModJobTests
     }
 
     [Fact]
-    public void P5_locale_change_rebuilds_the_translation_groups_from_the_new_locale()
+    public void locale_change_rebuilds_the_translation_groups_from_the_new_locale()
     {
         using var test = new TestHost();
         test.LoadGiftMod(("i18n/default.json", """{"greet:0":"Hello","greet:1":"Hi","bye:0":"Bye"}"""),
