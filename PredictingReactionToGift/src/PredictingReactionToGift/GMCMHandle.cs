@@ -5,7 +5,7 @@ namespace PredictingReactionToGift
     static class GMCMHandle
     {
         /// <summary>
-        /// 设置 GCMC
+        /// 设置 GMCM
         /// </summary>
         public static void Handle(Framwork.IGenericModConfigMenuApi api, Mod mod)
         {
